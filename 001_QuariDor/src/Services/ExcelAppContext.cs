@@ -1,0 +1,9 @@
+namespace QuariDor.Services
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    internal class ExcelAppContext
+    {
+    }
+}

@@ -1,0 +1,17 @@
+namespace QuariDor.Domain.EventArgs
+{
+    using System;
+
+    public class VisibilityToggleEvent : System.EventArgs
+    {
+        /// <summary>
+        /// Carries the target visibility state, not a change request.
+        /// </summary>
+        public bool IsVisibile { get; }
+
+        public VisibilityToggleEvent(bool isVisibile)
+        {
+            IsVisibile = isVisibile;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace QuariDor.Utils.Browser
+{
+    public interface IBrowserLauncher
+	{
+		void OpenExternalBrowser(string url);
+	}
+}
