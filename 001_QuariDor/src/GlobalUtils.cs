@@ -8,6 +8,8 @@ namespace QuariDor
 {
     partial class GlobalUtils
     {
+        private static readonly MasterWindowContextRegistry _masterWindowContextRegistry;
+
         /// <summary>
         /// The registry is resolved once, when the type is first touched, so DIServiceProvider must
         /// already be configured by then; ThisAddIn_Startup calls Configure before any window

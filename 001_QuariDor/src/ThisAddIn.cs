@@ -3,7 +3,8 @@ using System.Windows.Forms;
 using Microsoft.Office.Tools.Excel;
 using Excel = Microsoft.Office.Interop.Excel;
 using QuariDor.UIHosts;
-using QuariDor.Services.Persistence.WorkbookVersion;
+using Microsoft.Extensions.DependencyInjection;
+using QuariDor.Services.Persistence.Ribbon;
 using QuariDor.Services.DI;
 using QuariDor.Services;
 using QuariDor.Logging.Adapters.File;
@@ -27,7 +28,12 @@ namespace QuariDor
             // The order matters: services must be configured before anything is resolved,
             // including GlobalUtils' static constructor, which runs on the first window
             // activation.
-            DIServiceProvider.Configure();
+            DIServiceProvider.Configure(services =>
+            {
+                services.AddSingleton<IDiagnosticsService, FileDiagnosticsService>();
+                services.AddSingleton(typeof(ILogger<>), typeof(FileLogger<>));
+                services.AddSingleton<ActionPaneController>();
+            });
 
             _masterWindowContextRegistry = DIServiceProvider.GetService<MasterWindowContextRegistry>();
 
@@ -45,6 +51,7 @@ namespace QuariDor
 
             // Initialize ActionPane singleton before Ribbon configures it
             _actionPaneController = DIServiceProvider.GetService<ActionPaneController>();
+            Globals.Ribbons.GetRibbon<Ribbon.JudgmentRibbon>()._ribbonPersistence = DIServiceProvider.GetService<IRibbonPersistenceService>();
         }
 
         private void Application_WindowActivate(Microsoft.Office.Interop.Excel.Workbook Wb, Microsoft.Office.Interop.Excel.Window Wn)

@@ -1,3 +1,4 @@
+using QuariDor.Domain.Column;
 using QuariDor.Utils;
 using Microsoft.Office.Interop.Excel;
 
@@ -13,6 +14,27 @@ namespace QuariDor.Repositories.Column
             }
 
             return sheet.Name;
+        }
+
+        /// <summary>
+        /// Reads rows firstRow to lastRow of the 1-based column; a single cell is wrapped so the
+        /// values always come as a 2-D array.
+        /// </summary>
+        public ExcelColumnData ReadColumn(Worksheet sheet, int columnIndex, int firstRow, int lastRow)
+        {
+            Microsoft.Office.Interop.Excel.Range range = null;
+
+            try
+            {
+                range = sheet.Range[sheet.Cells[firstRow, columnIndex], sheet.Cells[lastRow, columnIndex]];
+                object value = range.Value2;
+
+                return new ExcelColumnData(value as object[,] ?? new object[,] { { value } }, firstRow);
+            }
+            finally
+            {
+                Com.FinalRelease(ref range);
+            }
         }
 
         /// <summary>

@@ -2,19 +2,17 @@ using Microsoft.Office.Interop.Excel;
 using QuariDor.Domain.Column;
 using QuariDor.Utils;
 using System.Linq;
-using static QuariDor.Utils.Constants;
 
 namespace QuariDor.Repositories.Column {
     /// <summary>
-    /// Column indexes here are 0-based while rows are 1-based, so callers convert when crossing to
-    /// Excel.
+    /// Column indexes and rows are both 1-based, as Excel counts them.
     /// </summary>
     public interface IExcelColumnRepository {
         /// <summary>
         /// Reads column data from the specified worksheet within the given row range.
         /// </summary>
         /// <param name="sheet">The worksheet to read from.</param>
-        /// <param name="columnIndex">The 0-based index of the column to read.</param>
+        /// <param name="columnIndex">The 1-based index of the column to read.</param>
         /// <param name="firstRow">The first row to read (1-based).</param>
         /// <param name="lastRow">The last row to read (1-based, inclusive).</param>
         /// <returns>The column data with cell fill colors.</returns>
@@ -31,7 +29,7 @@ namespace QuariDor.Repositories.Column {
         /// Gets the last used row number in the specified column on a worksheet.
         /// </summary>
         /// <param name="sheet">The worksheet to check.</param>
-        /// <param name="columnIndex">0-based column index.</param>
+        /// <param name="columnIndex">1-based column index.</param>
         /// <returns>The last used row number in the column (1-based). Returns truly last row in sheet if none.</returns>
         int GetLastUsedRowInColumn(Worksheet sheet, int columnIndex);
     }

@@ -105,6 +105,67 @@ namespace QuariDor.Repositories.HeaderRepository
             throw new InvalidOperationException("Could not determine columnHeader row. Searched rows " + firstRow + ".." + lastRowToScan + "." + where);
         }
 
+        /// <summary>
+        /// One header per non-blank cell of the row, up to the row's last used column.
+        /// </summary>
+        private static IReadOnlyList<JBSheetColumnHeader> InnerGetHeaders(Microsoft.Office.Interop.Excel.Worksheet worksheet, int row)
+        {
+            var headers = new List<JBSheetColumnHeader>();
+            int lastColumn = GetLastUsedColumnInRow(worksheet, row);
+
+            for (int column = 1; column <= lastColumn; column++)
+            {
+                Microsoft.Office.Interop.Excel.Range cell = null;
+
+                try
+                {
+                    cell = worksheet.Cells[row, column];
+                    string text = ConvertToHeaderText(cell.Value2);
+
+                    if (string.IsNullOrWhiteSpace(text))
+                        continue;
+
+                    headers.Add(new JBSheetColumnHeader { Name = text, ColumnIndex = column, JBKey = GenerateKey(text), Row = row });
+                }
+                finally
+                {
+                    Com.FinalRelease(ref cell);
+                }
+            }
+
+            return headers;
+        }
+
+        /// <summary>
+        /// True when two neighbouring cells among the first maxCols of the row both hold text.
+        /// </summary>
+        private static bool RowHasTwoOrMoreAdjacentNonEmptyTextCells(Microsoft.Office.Interop.Excel.Worksheet worksheet, int row, int maxCols)
+        {
+            bool previousIsText = false;
+
+            for (int column = 1; column <= maxCols; column++)
+            {
+                Microsoft.Office.Interop.Excel.Range cell = null;
+
+                try
+                {
+                    cell = worksheet.Cells[row, column];
+                    bool isText = cell.Value2 is string text && !string.IsNullOrWhiteSpace(text);
+
+                    if (isText && previousIsText)
+                        return true;
+
+                    previousIsText = isText;
+                }
+                finally
+                {
+                    Com.FinalRelease(ref cell);
+                }
+            }
+
+            return false;
+        }
+
         // -------------------- Helper utilities --------------------
 
         /// <summary>

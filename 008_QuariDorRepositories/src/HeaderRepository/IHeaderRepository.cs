@@ -3,7 +3,6 @@ using QuariDor.Domain.Sheet;
 using QuariDor.Utils;
 using System.Collections.Generic;
 using Range = Microsoft.Office.Interop.Excel.Range;
-using static QuariDor.Utils.Constants;
 
 namespace QuariDor.Repositories.HeaderRepository {
     /// <summary>

@@ -1,6 +1,6 @@
 using QuariDor.Dtos.Dtos.Json.PeVolitility;
 using QuariDor.Utils.ConfigurationSettings;
-using QuariDor.Utils.Extensions.ThrowExtensions;
+using QuariDor.Utils.Extensions;
 using Newtonsoft.Json;
 using System;
 using System.Net;

@@ -2,7 +2,6 @@ using Microsoft.Office.Interop.Excel;
 using QuariDor.Dtos.Dtos.Excel;
 using QuariDor.Utils;
 using System.Collections.Generic;
-using static QuariDor.Utils.Constants;
 
 namespace QuariDor.Repositories.Persistence {
     /// <summary>

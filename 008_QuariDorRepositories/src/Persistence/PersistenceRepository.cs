@@ -740,26 +740,15 @@ namespace QuariDor.Repositories.Persistence
 					}
 					finally
 					{
-						if (part != null)
-						{
-							Marshal.FinalReleaseComObject(part);
-						}
+						Com.FinalRelease(ref part);
 					}
 				}
 			}
 			finally
 			{
-				if (selectedParts != null)
-				{
-					Marshal.FinalReleaseComObject(
-						selectedParts);
-				}
+				Com.FinalRelease(ref selectedParts);
 
-				if (customXmlParts != null)
-				{
-					Marshal.FinalReleaseComObject(
-						customXmlParts);
-				}
+				Com.FinalRelease(ref customXmlParts);
 			}
 		}
 
@@ -989,26 +978,15 @@ namespace QuariDor.Repositories.Persistence
 					}
 					finally
 					{
-						if (part != null)
-						{
-							Marshal.FinalReleaseComObject(part);
-						}
+						Com.FinalRelease(ref part);
 					}
 				}
 			}
 			finally
 			{
-				if (selectedParts != null)
-				{
-					Marshal.FinalReleaseComObject(
-						selectedParts);
-				}
+				Com.FinalRelease(ref selectedParts);
 
-				if (customXmlParts != null)
-				{
-					Marshal.FinalReleaseComObject(
-						customXmlParts);
-				}
+				Com.FinalRelease(ref customXmlParts);
 			}
 		}
 
@@ -1067,10 +1045,7 @@ namespace QuariDor.Repositories.Persistence
 					}
 					finally
 					{
-						if (part != null)
-						{
-							Marshal.FinalReleaseComObject(part);
-						}
+						Com.FinalRelease(ref part);
 					}
 				}
 
@@ -1078,17 +1053,9 @@ namespace QuariDor.Repositories.Persistence
 			}
 			finally
 			{
-				if (selectedParts != null)
-				{
-					Marshal.FinalReleaseComObject(
-						selectedParts);
-				}
+				Com.FinalRelease(ref selectedParts);
 
-				if (customXmlParts != null)
-				{
-					Marshal.FinalReleaseComObject(
-						customXmlParts);
-				}
+				Com.FinalRelease(ref customXmlParts);
 			}
 		}
 	}

@@ -3,7 +3,6 @@ using QuariDor.Utils;
 using System;
 using Microsoft.Office.Interop.Excel;
 using Range = Microsoft.Office.Interop.Excel.Range;
-using Constants = QuariDor.Utils.Constants;
 
 namespace QuariDor.Repositories.RowVisibility {
     /// <summary>

@@ -1,6 +1,4 @@
 using Microsoft.Office.Interop.Excel;
-using static QuariDor.Repositories.Utils.NumberFormatSnapshotHelper;
-using static QuariDor.Utils.Constants;
 
 namespace QuariDor.Repositories.SpeedMode {
     /// <summary>

@@ -3,7 +3,6 @@ using System.Globalization;
 using Microsoft.Win32;
 
 using static System.Globalization.CultureInfo;
-using static QuariDor.Utils.Constants;
 
 namespace QuariDor.Repositories.Trial {
     /// <summary>

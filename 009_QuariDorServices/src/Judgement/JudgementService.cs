@@ -17,7 +17,9 @@ namespace QuariDor.Services.Judgement
     /// </summary>
     public sealed partial class JudgementService : IJudgementService
     {
+        private readonly IExcelColumnRepository _columnRepository;
         private readonly IPersistenceService _persistenceService;
+        private readonly IExcelColumnFormatterRepository _formatter;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="JudgementService"/> class.
@@ -150,9 +152,9 @@ namespace QuariDor.Services.Judgement
 
         private static FillBlock CreateBlock(IJudgementRequest req, Band band, int startRow, int endRow)
         {
-            // None and Zero bands get no colour; their rows are cleared so any earlier fill is
+            // None and Empty bands get no colour; their rows are cleared so any earlier fill is
             // removed.
-            if (band == Band.None || band == Band.Zero)
+            if (band == Band.None || band == Band.Empty)
             {
                 return FillBlock.Clear(startRow, endRow);
             }

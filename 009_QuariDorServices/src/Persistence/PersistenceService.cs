@@ -18,6 +18,7 @@ namespace QuariDor.Services.Persistence;
 public partial class PersistenceService : IPersistenceService
 {
     private readonly ExcelDtoMapper _mapper;
+    private readonly IPersistenceRepository _repository;
 
     public PersistenceService(ExcelDtoMapper mapper, IPersistenceRepository repository)
     {

@@ -15,7 +15,9 @@ namespace QuariDor.Services.RowHider;
 
 public partial class JudgementRowHiderService : IJudgementRowHiderService
 {
+    private readonly IRowVisibilityRepository _rowHiderRepository;
     private readonly IPersistenceService _persistenceService;
+    private readonly IExcelColumnRepository _columnRepository;
 
     public JudgementRowHiderService(
         IPersistenceService persistenceService,

@@ -12,6 +12,8 @@ namespace QuariDor.Services.SheetHeaders;
 
 public partial class SheetHeaderService : ISheetHeaderService
 {
+    private readonly IHeaderRepository _headerRepository;
+
     public SheetHeaderService(IHeaderRepository headerRepository)
     {
         headerRepository.IfNullThrowArgumentNullException();

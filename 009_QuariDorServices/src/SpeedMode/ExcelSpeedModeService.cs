@@ -117,6 +117,7 @@ public sealed partial class ExcelSpeedModeService
         }
     }
 
+    private readonly ISpeedModeRepository _repo;
     private int _depth;
     private Excel.Application? _activeApp;
     private ExcelSpeedModeState? _capturedState;

@@ -16,13 +16,13 @@ namespace QuariDor.Dtos.Mappers.Json
             string worksheetName,
             IReadOnlyCollection<Band> bands)
         {
-            // Default is never stored and duplicates are dropped. A null collection gives an empty
+            // None is never stored and duplicates are dropped. A null collection gives an empty
             // list, so the JSON always has an array.
             var dto = new HiddenBandsWorksheetStateJsonDto
             {
                 WorksheetName = worksheetName,
                 HiddenBands = bands?
-                    .Where(x => x != Band.Default)
+                    .Where(x => x != Band.None)
                     .Distinct()
                     .Select(x => x.ToString())
                     .ToList() ?? new List<string>()
@@ -53,9 +53,9 @@ namespace QuariDor.Dtos.Mappers.Json
 
             foreach (var value in dto.HiddenBands)
             {
-                // Case-insensitive parse. Unknown names and Default are skipped silently, so stale
+                // Case-insensitive parse. Unknown names and None are skipped silently, so stale
                 // or edited state does not throw.
-                if (Enum.TryParse(value, true, out Band parsed) && parsed != Band.Default)
+                if (Enum.TryParse(value, true, out Band parsed) && parsed != Band.None)
                 {
                     results.Add(parsed);
                 }

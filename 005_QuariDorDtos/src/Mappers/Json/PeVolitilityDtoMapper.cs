@@ -17,14 +17,14 @@ namespace QuariDor.Dtos.Mappers.Json
             {
                 return PeVolitilityResult.Failed(
                     statusCode: 0,
-                    error: "P/E volatility service returned an empty response.");
+                    errorMessage: "P/E volatility service returned an empty response.");
             }
 
             if (!dto.Success)
             {
                 return PeVolitilityResult.Failed(
                     statusCode: dto.StatusCode,
-                    error: dto.Error?.Description ?? dto.ErrorMessage);
+                    errorMessage: dto.Error?.Description ?? dto.ErrorMessage);
             }
 
             // Success with no payload still counts as a failure, so Succeeded always carries a
@@ -33,12 +33,12 @@ namespace QuariDor.Dtos.Mappers.Json
             {
                 return PeVolitilityResult.Failed(
                     statusCode: dto.StatusCode,
-                    error: "P/E volatility service returned no data.");
+                    errorMessage: "P/E volatility service returned no data.");
             }
 
             return PeVolitilityResult.Succeeded(
                 statusCode: dto.StatusCode,
-                value: MapToDomain(dto.Data));
+                data: MapToDomain(dto.Data));
         }
 
         /// <summary>

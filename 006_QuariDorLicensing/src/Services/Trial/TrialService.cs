@@ -100,10 +100,10 @@ namespace QuariDor.Licensing.Services.Trial
                     isInitialized: false,
                     trialStartUtc: null,
                     currentUtc: currentUtc,
-                    trialDays: _trialLengthDays,
-                    isWithinTrialWindow: false,
+                    trialLengthDays: _trialLengthDays,
+                    isTrialActive: false,
                     trialEndUtc: null,
-                    remainingDays: null);
+                    daysRemaining: null);
             }
 
             return BuildTrialStatus(trialStartUtc.Value, currentUtc);
@@ -149,10 +149,10 @@ namespace QuariDor.Licensing.Services.Trial
                 isInitialized: true,
                 trialStartUtc: normalizedTrialStartUtc,
                 currentUtc: nowUtc,
-                trialDays: _trialLengthDays,
-                isWithinTrialWindow: isWithinTrialWindow,
+                trialLengthDays: _trialLengthDays,
+                isTrialActive: isWithinTrialWindow,
                 trialEndUtc: trialEndUtc,
-                remainingDays: remainingDays);
+                daysRemaining: remainingDays);
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using Microsoft.Office.Interop.Excel;
 using QuariDor.Domain.Column;
 using QuariDor.Utils;
 using System.Collections.Generic;
-using static QuariDor.Utils.Constants;
 
 namespace QuariDor.Repositories.Column.Formatter {
     /// <summary>
@@ -13,7 +12,7 @@ namespace QuariDor.Repositories.Column.Formatter {
         /// Applies fill colors to a column based on contiguous fill blocks.
         /// </summary>
         /// <param name="sheet">The worksheet where the column is located.</param>
-        /// <param name="columnIndex">The 0-based index of the column.</param>
+        /// <param name="columnIndex">The 1-based index of the column.</param>
         /// <param name="blocks">The fill blocks to apply.</param>
         void ApplyFillByBlocks(Worksheet sheet, int columnIndex, IReadOnlyList<FillBlock> blocks);
     }

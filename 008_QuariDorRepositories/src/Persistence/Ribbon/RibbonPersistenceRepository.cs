@@ -88,21 +88,15 @@ namespace QuariDor.Repositories.Persistence.Ribbon {
                         }
                         return new HiddenBandsWorksheetStateExcelDto(storedWorksheetName, stateJson);
                     } finally {
-                        if (partInstance != null) {
-                            Marshal.FinalReleaseComObject(partInstance);
-                        }
+                        Com.FinalRelease(ref partInstance);
                     }
                 }
 
                 // Null also covers a workbook with no parts in this namespace.
                 return null; // no state stored for this worksheet
             } finally {
-                if (namespaceParts != null) {
-                    Marshal.FinalReleaseComObject(namespaceParts);
-                }
-                if (parts != null) {
-                    Marshal.FinalReleaseComObject(parts);
-                }
+                Com.FinalRelease(ref namespaceParts);
+                Com.FinalRelease(ref parts);
             }
         }
 
@@ -136,18 +130,12 @@ namespace QuariDor.Repositories.Persistence.Ribbon {
                         partInstance.Delete();
                         return; // one part per worksheet — stop at first match
                     } finally {
-                        if (partInstance != null) {
-                            Marshal.FinalReleaseComObject(partInstance);
-                        }
+                        Com.FinalRelease(ref partInstance);
                     }
                 }
             } finally {
-                if (namespaceParts != null) {
-                    Marshal.FinalReleaseComObject(namespaceParts);
-                }
-                if (parts != null) {
-                    Marshal.FinalReleaseComObject(parts);
-                }
+                Com.FinalRelease(ref namespaceParts);
+                Com.FinalRelease(ref parts);
             }
         }
 

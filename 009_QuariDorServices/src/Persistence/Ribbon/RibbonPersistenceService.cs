@@ -13,6 +13,8 @@ namespace QuariDor.Services.Persistence.Ribbon;
 
 public partial class RibbonPersistenceService : IRibbonPersistenceService
 {
+    private readonly IRibbonPersistenceRepository _repository;
+
     public RibbonPersistenceService(IRibbonPersistenceRepository repository)
     {
         repository.IfNullThrowArgumentNullException();

@@ -1,0 +1,20 @@
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace QuariDor.Ribbon
+{
+    /// <summary>
+    /// Turns an image into the IPictureDisp that Office takes from a getImage callback.
+    /// </summary>
+    internal sealed class PictureDispConverter : AxHost
+    {
+        private PictureDispConverter() : base(string.Empty)
+        {
+        }
+
+        public static stdole.IPictureDisp ToPictureDisp(Image image)
+        {
+            return (stdole.IPictureDisp)GetIPictureDispFromPicture(image);
+        }
+    }
+}
