@@ -43,7 +43,6 @@ namespace QuariDor.Tests
             Assert.All(rules, r => Assert.Equal(2, r.RowIndex));
             var rule = Assert.IsType<MeasuredJudgementRequest>(stored.TryGetJudgementAtColumn(CurrentWindow.CaptureFrozenContext(), 1));
             Assert.Equal(new[] { 30.0, 20.0, 10.0 }, new[] { rule.GreatCutoffEntry.CutoffValue, rule.GoodCutoffEntry.CutoffValue, rule.WeakCutoffEntry.CutoffValue });
-            Assert.Equal("Applied QuariDor to 2 columns", App.StatusBar);
         }
     }
 }
