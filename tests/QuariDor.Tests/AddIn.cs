@@ -33,10 +33,19 @@ namespace QuariDor.Tests
         public static Application App => Host.Application;
 
         /// <summary>
+        /// A service from the add-in's DI, once the add-in has configured it.
+        /// </summary>
+        public static T Resolve<T>()
+        {
+            _ = Host;
+            return DIServiceProvider.GetService<T>();
+        }
+
+        /// <summary>
         /// The window context that the add-in keeps for the active window.
         /// </summary>
         public static IWindowContext CurrentWindow =>
-            DIServiceProvider.GetService<MasterWindowContextRegistry>().InitGetWindowContextIfNotExistent(App.ActiveWindow.Hwnd, App);
+            Resolve<MasterWindowContextRegistry>().InitGetWindowContextIfNotExistent(App.ActiveWindow.Hwnd, App);
 
         /// <summary>
         /// A new workbook, activated, whose first sheet holds the rows from A1.

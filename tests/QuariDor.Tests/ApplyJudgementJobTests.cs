@@ -3,7 +3,6 @@ using QuariDor.Commands.ApplyJudgement;
 using QuariDor.Domain.Judgement;
 using QuariDor.Domain.Judgement.Request;
 using QuariDor.Ribbon;
-using QuariDor.Services.DI;
 using QuariDor.Services.Persistence;
 using QuariDor.Utils;
 using Xunit;
@@ -27,7 +26,7 @@ namespace QuariDor.Tests
                 new object[] { 30.0, 20.0, "f" });
             Select(sheet, 1, 1, 2);
 
-            var result = DIServiceProvider.GetService<IApplyJudgementCommand>()
+            var result = Resolve<IApplyJudgementCommand>()
                 .Execute(CurrentWindow, Measured(JudgementKind.Performance, 30, 20, 10));
 
             Assert.True(result.WasExecuted);
@@ -37,7 +36,7 @@ namespace QuariDor.Tests
             Assert.Equal(new int?[] { null, poor, good, weak, great, null, good }, Enumerable.Range(1, 7).Select(r => FillOf(sheet, r, 2)));
             Assert.Null(FillOf(sheet, 2, 3));
 
-            var stored = DIServiceProvider.GetService<IPersistenceService>();
+            var stored = Resolve<IPersistenceService>();
             var rules = stored.GetAllJudgementsForCurrentWorkbookAndSheet(CurrentWindow.CaptureFrozenContext());
             Assert.Equal(new[] { 1, 2 }, rules.Select(r => r.ColumnIndex).OrderBy(c => c));
             Assert.All(rules, r => Assert.Equal(2, r.RowIndex));

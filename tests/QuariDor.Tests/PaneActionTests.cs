@@ -12,7 +12,6 @@ using QuariDor.Licensing.Services.Time;
 using QuariDor.Licensing.Services.Trial;
 using QuariDor.Orchestrators.ApplyJudgement;
 using QuariDor.Repositories.Trial;
-using QuariDor.Services.DI;
 using QuariDor.Services.Persistence;
 using QuariDor.Services.PeVolitility;
 using QuariDor.Services.SheetHeaders;
@@ -72,7 +71,7 @@ namespace QuariDor.Tests
 
             Assert.All(new[] { 1, 2 }, column => Assert.Null(FillOf(sheet, 2, column)));
             Assert.Equal(Ole(ColorConstants.DEFAULT_COLOR_WEAK), FillOf(sheet, 2, 3));
-            var rules = DIServiceProvider.GetService<IPersistenceService>().GetAllJudgementsForCurrentWorkbookAndSheet(CurrentWindow.CaptureFrozenContext());
+            var rules = Resolve<IPersistenceService>().GetAllJudgementsForCurrentWorkbookAndSheet(CurrentWindow.CaptureFrozenContext());
             Assert.Equal(new[] { 3 }, rules.Select(rule => rule.ColumnIndex));
         }
 
@@ -90,10 +89,10 @@ namespace QuariDor.Tests
             var expired = new LicensingManager(
                 new TrialService(new WindowsRegistryRepository(), new ClockAfterTheTrial()),
                 new WindowsRegistryRepository(),
-                DIServiceProvider.GetService<ILicensingService>(),
-                DIServiceProvider.GetService<ICheckoutService>(),
-                DIServiceProvider.GetService<IBrowserLauncher>());
-            var command = new ApplyJudgementCommand(expired, DIServiceProvider.GetService<IApplyJudgementOrchestrator>());
+                Resolve<ILicensingService>(),
+                Resolve<ICheckoutService>(),
+                Resolve<IBrowserLauncher>());
+            var command = new ApplyJudgementCommand(expired, Resolve<IApplyJudgementOrchestrator>());
             int licenceRequests = 0;
             CurrentWindow.LicenseRegisterRequested += (sender, e) => licenceRequests++;
 
@@ -103,8 +102,8 @@ namespace QuariDor.Tests
             Assert.Equal(1, licenceRequests);
             Assert.Null(FillOf(sheet, 2, 1));
             Assert.Equal(0, App.ActiveWorkbook.Names.Count);
-            var expiredPane = new ActionPaneController(command, DIServiceProvider.GetService<IDeleteJudgementCommand>(),
-                DIServiceProvider.GetService<ISheetHeaderService>(), expired, DIServiceProvider.GetService<IPeVolitilityService>());
+            var expiredPane = new ActionPaneController(command, Resolve<IDeleteJudgementCommand>(),
+                Resolve<ISheetHeaderService>(), expired, Resolve<IPeVolitilityService>());
             Assert.Equal(ConstantStrings.STR_TRIAL_EXPIRED, expiredPane.GetTrialText());
         }
 

@@ -5,7 +5,6 @@ using System.Linq;
 using Microsoft.Office.Interop.Excel;
 using QuariDor.Domain.Judgement;
 using QuariDor.Logging.Adapters.File;
-using QuariDor.Services.DI;
 using QuariDor.Services.Persistence.Ribbon;
 using QuariDor.UI.ViewModels.XamlHost;
 using QuariDor.Utils;
@@ -42,7 +41,7 @@ namespace QuariDor.Tests
         private static int[] HiddenRows(Worksheet sheet) => AllRows.Where(row => IsHidden(sheet, row)).ToArray();
 
         private static HashSet<Band> StoredToggles() =>
-            DIServiceProvider.GetService<IRibbonPersistenceService>().GetHiddenBandsForCurrentWorkbookAndSheet(CurrentWindow.CaptureFrozenContext());
+            Resolve<IRibbonPersistenceService>().GetHiddenBandsForCurrentWorkbookAndSheet(CurrentWindow.CaptureFrozenContext());
 
         [Fact]
         public void RefreshReappliesEveryStoredRuleAfterValuesChange()

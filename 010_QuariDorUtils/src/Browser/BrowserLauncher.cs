@@ -10,10 +10,12 @@ namespace QuariDor.Utils.Browser
 			url.IfNullThrowArgumentNullException();
 			
 			// With shell execute, the system default handler opens the URL, normally the default
-			// browser.
+			// browser. Mono's shell execute opens no URL, so on Unix the URL goes to xdg-open.
+			bool onUnix = System.Environment.OSVersion.Platform == System.PlatformID.Unix;
 			Process.Start(new ProcessStartInfo
 			{
-				FileName = url,
+				FileName = onUnix ? "xdg-open" : url,
+				Arguments = onUnix ? "\"" + url + "\"" : string.Empty,
 				UseShellExecute = true
 			});
 		}
