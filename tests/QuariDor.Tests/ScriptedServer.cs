@@ -1,0 +1,43 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace QuariDor.Tests
+{
+    /// <summary>
+    /// A server on a free port of this machine that answers each request with the next status and
+    /// body it was given.
+    /// </summary>
+    internal sealed class ScriptedServer : IDisposable
+    {
+        private readonly HttpListener _listener = new HttpListener();
+
+        public ScriptedServer(params (int Status, string Body)[] answers)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+
+            _listener.Prefixes.Add(Url + "/");
+            _listener.Start();
+            Task.Run(() =>
+            {
+                foreach (var (status, body) in answers)
+                {
+                    var context = _listener.GetContext();
+                    byte[] bytes = Encoding.UTF8.GetBytes(body);
+                    context.Response.StatusCode = status;
+                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    context.Response.Close();
+                }
+            });
+        }
+
+        public string Url { get; }
+
+        public void Dispose() => _listener.Close();
+    }
+}
