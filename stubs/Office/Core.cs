@@ -6,8 +6,8 @@ using System.Xml.Linq;
 
 namespace Microsoft.Office.Core
 {
-    public enum MsoCTPDockPosition { msoCTPDockPositionLeft = 0, msoCTPDockPositionTop = 1, msoCTPDockPositionRight = 2, msoCTPDockPositionBottom = 3, msoCTPDockPositionFloating = 4 }
-    public enum MsoCTPDockPositionRestrict { msoCTPDockPositionRestrictNone = 0, msoCTPDockPositionRestrictNoChange = 1, msoCTPDockPositionRestrictNoHorizontal = 2, msoCTPDockPositionRestrictNoVertical = 3 }
+    public enum MsoCTPDockPosition { msoCTPDockPositionRight = 2 }
+    public enum MsoCTPDockPositionRestrict { msoCTPDockPositionRestrictNoChange = 1 }
 
     public interface IRibbonExtensibility
     {

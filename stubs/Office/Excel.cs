@@ -9,8 +9,8 @@ using Microsoft.Office.Core;
 
 namespace Microsoft.Office.Interop.Excel
 {
-    public enum XlFindLookIn { xlFormulas = -4123, xlValues = -4163 }
-    public enum XlLookAt { xlWhole = 1, xlPart = 2 }
+    public enum XlFindLookIn { xlFormulas = -4123 }
+    public enum XlLookAt { xlPart = 2 }
     public enum XlSearchOrder { xlByRows = 1, xlByColumns = 2 }
     public enum XlSearchDirection { xlNext = 1, xlPrevious = 2 }
     public enum XlPattern { xlPatternNone = -4142, xlPatternSolid = 1 }
@@ -69,8 +69,6 @@ namespace Microsoft.Office.Interop.Excel
         internal readonly List<Workbook> Items = new List<Workbook>();
 
         internal Workbooks(Application application) => _application = application;
-
-        public int Count => Items.Count;
 
         /// <summary>
         /// A new workbook holds one sheet and one window, which is activated.
@@ -136,8 +134,6 @@ namespace Microsoft.Office.Interop.Excel
 
         internal Sheets(Workbook workbook) => _workbook = workbook;
 
-        public int Count => _items.Count;
-
         /// <summary>
         /// By sheet name or by 1-based position.
         /// </summary>
@@ -168,7 +164,7 @@ namespace Microsoft.Office.Interop.Excel
         }
 
         public string Name { get; set; }
-        public bool ProtectContents { get; set; }
+        public bool ProtectContents { get; }
         public Range Cells => new Range(this, 1, 1, MaxRows, MaxColumns, RangeItems.Cells);
         public Range Rows => new Range(this, 1, 1, MaxRows, MaxColumns, RangeItems.Rows);
         public Range Columns => new Range(this, 1, 1, MaxRows, MaxColumns, RangeItems.Columns);
@@ -244,7 +240,6 @@ namespace Microsoft.Office.Interop.Excel
         public Worksheet Worksheet { get; }
         public int Row { get; }
         public int Column { get; }
-        public Range Cells => new Range(Worksheet, Row, Column, _lastRow, _lastColumn, RangeItems.Cells);
         public Range Rows => new Range(Worksheet, Row, Column, _lastRow, _lastColumn, RangeItems.Rows);
         public Range Columns => new Range(Worksheet, Row, Column, _lastRow, _lastColumn, RangeItems.Columns);
         public Range EntireRow => new Range(Worksheet, Row, 1, _lastRow, Worksheet.MaxColumns, RangeItems.Rows);
@@ -433,11 +428,9 @@ namespace Microsoft.Office.Interop.Excel
         public int Count => Items.Count;
 
         /// <summary>
-        /// By 1-based position or by name.
+        /// By 1-based position.
         /// </summary>
-        public Name Item(object Index) => Index is string name
-            ? Items.First(n => string.Equals(n.Name, name, StringComparison.OrdinalIgnoreCase))
-            : Items[Convert.ToInt32(Index) - 1];
+        public Name Item(object Index) => Items[Convert.ToInt32(Index) - 1];
 
         /// <summary>
         /// RefersTo is a Range, or a formula text such as "=#REF!" that refers to no range.

@@ -15,10 +15,10 @@ namespace OfficeStandIn
 {
     public sealed class ExcelHost
     {
+        private readonly CustomTaskPaneCollection _customTaskPanes = new CustomTaskPaneCollection();
         private AddInBase _addIn;
 
         public Application Application { get; } = new Application();
-        public CustomTaskPaneCollection CustomTaskPanes { get; } = new CustomTaskPaneCollection();
         public RibbonUI Ribbon { get; } = new RibbonUI();
         public XDocument RibbonXml { get; private set; }
 
@@ -62,7 +62,7 @@ namespace OfficeStandIn
 
         public void Unload() => _addIn.RaiseShutdown();
 
-        internal object GetHostItem(string name) => name == "Application" ? Application : name == "CustomTaskPanes" ? CustomTaskPanes
+        internal object GetHostItem(string name) => name == "Application" ? Application : name == "CustomTaskPanes" ? _customTaskPanes
             : throw new ArgumentException("The host has no item " + name + ".", nameof(name));
 
         private string Callback(string id, string attribute)

@@ -45,13 +45,11 @@ namespace Microsoft.Office.Tools
 
     public class CustomTaskPaneCollection
     {
-        public CustomTaskPane Add(UserControl control, string title) => new CustomTaskPane { Control = control, Title = title };
+        public CustomTaskPane Add(UserControl control, string title) => new CustomTaskPane();
     }
 
     public class CustomTaskPane
     {
-        public UserControl Control { get; internal set; }
-        public string Title { get; internal set; }
         public bool Visible { get; set; }
         public int Width { get; set; }
         public MsoCTPDockPosition DockPosition { get; set; }

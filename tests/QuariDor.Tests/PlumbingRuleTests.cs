@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Microsoft.Office.Interop.Excel;
 using QuariDor.Dtos.Dtos.Json.PeVolitility;
 using QuariDor.Dtos.Mappers.Json;
+using QuariDor.Master.Context;
 using QuariDor.Master.Context.Frozen;
 using QuariDor.Repositories.SpeedMode.Lite;
 using QuariDor.Ribbon;
@@ -10,6 +11,7 @@ using QuariDor.Services.SpeedMode;
 using QuariDor.Services.StatusBarNotification;
 using QuariDor.Utils;
 using Xunit;
+using static QuariDor.Tests.AddIn;
 
 namespace QuariDor.Tests
 {
@@ -47,6 +49,23 @@ namespace QuariDor.Tests
             Assert.Equal((true, true, false), (app.ScreenUpdating, app.EnableEvents, app.DisplayAlerts));
             speed.Run(FrozenOn(app), () => Assert.False(app.ScreenUpdating));
             Assert.True(app.ScreenUpdating);
+        }
+
+        [Fact]
+        public void ClosingAWorkbookDropsTheContextsOfItsWindowsOnly()
+        {
+            NewSheet();
+            var kept = CurrentWindow;
+            int keptHwnd = App.ActiveWindow.Hwnd;
+            var closing = NewSheet();
+            int closingHwnd = App.ActiveWindow.Hwnd;
+            Assert.NotNull(CurrentWindow);
+            var registry = Resolve<MasterWindowContextRegistry>();
+
+            App.ActiveWorkbook.Close();
+
+            Assert.Null(registry.Get(closingHwnd));
+            Assert.Same(kept, registry.Get(keptHwnd));
         }
 
         [Fact]
