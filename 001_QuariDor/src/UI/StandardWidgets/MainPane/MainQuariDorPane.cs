@@ -78,7 +78,11 @@ namespace QuariDor.UI.StandardWidgets.MainPane
                 _licenceSection.Visibility = Visibility.Visible;
             };
             windowContext.JudgementAppliedToColumns += (sender, e) => _status.Text = "Judgements updated.";
-            windowContext.VisibilityChanged += (sender, e) => _trialText.Text = e.IsVisibile ? _controller.GetTrialText() : _trialText.Text;
+            windowContext.VisibilityChanged += (sender, e) =>
+            {
+                if (e.IsVisibile)
+                    _trialText.Text = _controller.GetTrialText();
+            };
         }
 
         private IJudgementRequest BuildRequest()
