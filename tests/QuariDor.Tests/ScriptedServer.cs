@@ -16,11 +16,7 @@ namespace QuariDor.Tests
 
         public ScriptedServer(params (int Status, string Body)[] answers)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-
+            Url = "http://127.0.0.1:" + FreePort();
             _listener.Prefixes.Add(Url + "/");
             _listener.Start();
             Task.Run(() =>
@@ -37,6 +33,18 @@ namespace QuariDor.Tests
         }
 
         public string Url { get; }
+
+        /// <summary>
+        /// A port of this machine where nothing listens.
+        /// </summary>
+        public static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
 
         public void Dispose() => _listener.Close();
     }

@@ -2,9 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using QuariDor.Dtos.Mappers.Json;
@@ -123,11 +121,7 @@ namespace QuariDor.Tests
         /// </summary>
         internal static T WithSettingsAtADeadPort<T>(Func<IConfigurationSettings, T> build)
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return WithSettings("http://127.0.0.1:" + port, build);
+            return WithSettings("http://127.0.0.1:" + ScriptedServer.FreePort(), build);
         }
 
         internal static T WithSettings<T>(string baseUrl, Func<IConfigurationSettings, T> build)
