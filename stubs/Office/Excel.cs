@@ -163,7 +163,7 @@ namespace Microsoft.Office.Interop.Excel
             Name = name;
         }
 
-        public string Name { get; set; }
+        public string Name { get; }
         public bool ProtectContents { get; }
         public Range Cells => new Range(this, 1, 1, MaxRows, MaxColumns, RangeItems.Cells);
         public Range Rows => new Range(this, 1, 1, MaxRows, MaxColumns, RangeItems.Rows);
