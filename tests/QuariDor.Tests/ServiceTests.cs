@@ -20,8 +20,8 @@ using static QuariDor.Tests.AddIn;
 namespace QuariDor.Tests
 {
     /// <summary>
-    /// The licensing, billing and P/E volatility calls, against the stand-in servers that .ci/run
-    /// starts and points the add-in at.
+    /// The licensing, billing and P/E volatility calls, against the stand-in servers that
+    /// stubs/with-services starts and points the add-in at.
     /// </summary>
     public class ServiceTests
     {
