@@ -12,7 +12,7 @@ namespace QuariDor
 
         /// <summary>
         /// The registry is resolved once, when the type is first touched, so DIServiceProvider must
-        /// already be configured by then; ThisAddIn_Startup calls Configure before any window
+        /// already be configured by then; the add-in calls Configure as it loads, before any window
         /// handler can reach this class.
         /// </summary>
         static GlobalUtils()

@@ -18,22 +18,34 @@ namespace QuariDor
         private MasterWindowContextRegistry _masterWindowContextRegistry = default!;
         private IDiagnosticsService _diagnosticsService = default!;
         private ActionPaneController _actionPaneController = default!;
+        /// <summary>
+        /// Office asks for this before Startup is raised, so the first request configures the services.
+        /// </summary>
         protected override object? RequestComAddInAutomationService()
         {
+            if (_actionPaneController == null)
+            {
+                DIServiceProvider.Configure(ConfigureServices);
+                _actionPaneController = DIServiceProvider.GetService<ActionPaneController>();
+            }
+
             return _actionPaneController;
+        }
+
+        private static void ConfigureServices(IServiceCollection services)
+        {
+            services.AddSingleton<IDiagnosticsService, FileDiagnosticsService>();
+            services.AddSingleton(typeof(ILogger<>), typeof(FileLogger<>));
+            services.AddSingleton<ActionPaneController>();
         }
 
         private void ThisAddIn_Startup(object sender, System.EventArgs e)
         {
             // The order matters: services must be configured before anything is resolved,
             // including GlobalUtils' static constructor, which runs on the first window
-            // activation.
-            DIServiceProvider.Configure(services =>
-            {
-                services.AddSingleton<IDiagnosticsService, FileDiagnosticsService>();
-                services.AddSingleton(typeof(ILogger<>), typeof(FileLogger<>));
-                services.AddSingleton<ActionPaneController>();
-            });
+            // activation. When Office has asked for the automation object, that configured them.
+            if (_actionPaneController == null)
+                DIServiceProvider.Configure(ConfigureServices);
 
             _masterWindowContextRegistry = DIServiceProvider.GetService<MasterWindowContextRegistry>();
 

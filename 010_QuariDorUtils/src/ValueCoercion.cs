@@ -30,23 +30,24 @@ namespace QuariDor.Utils
 			// Common sentinel some databases return as text (rare, but cheap to guard).
 			if (text.Equals("NaN", StringComparison.OrdinalIgnoreCase)) return null;
 
-			// Try Invariant first (stable for storage), then Current as fallback.
-			if (TryParseDouble(text, CultureInfo.InvariantCulture, out var v)) return v;
-			// Under a comma-decimal current culture, "1,5" fails the invariant parse because of
-			// the thousands separator, so this fallback yields 1.5.
-			if (TryParseDouble(text, CultureInfo.CurrentCulture, out v)) return v;
+			// Try Invariant without group separators first (stable for storage), then Current, then
+			// Invariant with them. Under a comma-decimal current culture "1,5" fails the first parse
+			// and the second yields 1.5.
+			if (TryParseDouble(text, CultureInfo.InvariantCulture, false, out var v)) return v;
+			if (TryParseDouble(text, CultureInfo.CurrentCulture, true, out v)) return v;
+			if (TryParseDouble(text, CultureInfo.InvariantCulture, true, out v)) return v;
 
 			return null;
 		}
 
-		private static bool TryParseDouble(string s, CultureInfo culture, out double value)
+		private static bool TryParseDouble(string s, CultureInfo culture, bool allowThousands, out double value)
 		{
 			var styles =
 				NumberStyles.AllowLeadingWhite |
 				NumberStyles.AllowTrailingWhite |
 				NumberStyles.AllowLeadingSign |
 				NumberStyles.AllowDecimalPoint |
-				NumberStyles.AllowThousands |
+				(allowThousands ? NumberStyles.AllowThousands : NumberStyles.None) |
 				NumberStyles.AllowExponent;
 
 			// Text such as "1e400" parses to infinity and is rejected here even though TryParse

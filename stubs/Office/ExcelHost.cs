@@ -28,13 +28,14 @@ namespace OfficeStandIn
         public object RibbonObject { get; private set; }
 
         /// <summary>
-        /// Constructs the add-in with its factory, initialises it, takes its ribbon object, raises
-        /// Startup, then loads the ribbon XML and calls its onLoad callback.
+        /// Constructs the add-in with its factory, initialises it, takes its automation object and
+        /// its ribbon object, raises Startup, then loads the ribbon XML and calls its onLoad callback.
         /// </summary>
         public void Load(Func<ApplicationFactory, AddInBase> createAddIn)
         {
             _addIn = createAddIn(new ApplicationFactory(this));
             _addIn.HostInitialize();
+            AutomationObject = _addIn.HostRequestAutomation();
             RibbonObject = _addIn.HostCreateRibbon();
             _addIn.RaiseStartup();
 
@@ -43,9 +44,9 @@ namespace OfficeStandIn
         }
 
         /// <summary>
-        /// What a macro gets as the add-in's COM object, asked of the add-in when it is wanted.
+        /// What a macro gets as the add-in's COM object, asked of the add-in once, at load.
         /// </summary>
-        public object AutomationObject => _addIn.HostRequestAutomation();
+        public object AutomationObject { get; private set; }
 
         /// <summary>
         /// The ids of the controls that carry an onAction callback.

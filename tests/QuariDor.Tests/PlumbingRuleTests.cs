@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Threading.Tasks;
 using Microsoft.Office.Interop.Excel;
 using QuariDor.Dtos.Dtos.Json.PeVolitility;
@@ -81,6 +82,18 @@ namespace QuariDor.Tests
             Assert.Null(ValueCoercion.ToNullableDouble("nan"));
             Assert.Null(ValueCoercion.ToNullableDouble("12abc"));
             Assert.Null(ValueCoercion.ToNullableDouble(DBNull.Value));
+
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                Assert.Equal(1.5, ValueCoercion.ToNullableDouble("1,5"));
+                Assert.Equal(1.5, ValueCoercion.ToNullableDouble("1.5"));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

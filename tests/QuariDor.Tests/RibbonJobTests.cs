@@ -144,6 +144,7 @@ namespace QuariDor.Tests
         public void StartupAndShutdownEachWriteTheirLogLine()
         {
             Assert.NotNull(Host.RibbonObject);
+            Assert.Same(Resolve<ActionPaneController>(), Host.AutomationObject);
             var since = System.Diagnostics.Process.GetCurrentProcess().StartTime.ToUniversalTime();
             Func<string, bool> loggedSinceStart = text => File.ReadAllLines(FileDiagnosticsService.LogFilePath)
                 .Any(line => line.Contains(text) && DateTime.Parse(line.Split(' ')[0]).ToUniversalTime() >= since);

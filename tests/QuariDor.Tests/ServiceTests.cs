@@ -92,13 +92,21 @@ namespace QuariDor.Tests
         }
 
         [Fact]
-        public async Task ASymbolTheServerDoesNotKnowFailsWithItsDescription()
+        public async Task AFailedLookupKeepsItsStatusWithTheDescriptionOrTheBody()
         {
             var result = await Pane.GetPeVolitility("2024-06-28", "ZZZZ");
 
             Assert.False(result.Success);
             Assert.Equal(404, result.StatusCode);
             Assert.Equal("Unknown stock symbol: ZZZZ.", result.ErrorMessage);
+
+            using (var server = new ScriptedServer((503, "<html>Service Unavailable</html>")))
+            {
+                var service = new PeVolitilityService(WithSettings(server.Url, settings => new PeVolitilityRepository(settings)), new PeVolitilityDtoMapper());
+                var proxied = await service.GetPeVolitilityAsync("2024-06-28", "ACME");
+
+                Assert.Equal((false, 503, "<html>Service Unavailable</html>"), (proxied.Success, proxied.StatusCode, proxied.ErrorMessage));
+            }
         }
 
         [Fact]

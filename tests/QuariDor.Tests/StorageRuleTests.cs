@@ -92,15 +92,20 @@ namespace QuariDor.Tests
         }
 
         [Fact]
-        public void CleaningRemovesOrphanedNamesAndPartsAndLeavesSheetScopedAndForeignNames()
+        public void CleaningRemovesOrphanedNamesAndPartsAndKeepsLiveSheetScopedAndForeignNames()
         {
-            var sheet = NewSheet(new object[] { "A", "B" });
+            var sheet = NewSheet(new object[] { "A", "B", "C" });
             var workbook = App.ActiveWorkbook;
             var repository = new PersistenceRepository();
             var live = new ExcelDtoMapper().MapTo(Measured(JudgementKind.Performance, 3, 2, 1), sheet.Name, 1, 2);
             var orphan = new ExcelDtoMapper().MapTo(Measured(JudgementKind.Performance, 3, 2, 1), sheet.Name, 2, 2);
+            var scoped = new ExcelDtoMapper().MapTo(Measured(JudgementKind.Performance, 3, 2, 1), sheet.Name, 3, 2);
             repository.StoreJudgementIntoExcel(workbook, live);
             repository.StoreJudgementIntoExcel(workbook, orphan);
+            repository.StoreJudgementIntoExcel(workbook, scoped);
+            workbook.Names.Item(workbook.Names.Count).Delete();
+            string scopedName = sheet.Name + "!jbands_" + scoped.NameKey.Substring(7);
+            workbook.Names.Add(scopedName, sheet.Columns[3]);
             workbook.Names.Add(orphan.NameKey, "=#REF!");
             workbook.Names.Add("Totals", "=#REF!");
             workbook.Names.Add("Sheet1!JBands_JudgementRequest_0123", "=#REF!");
@@ -108,10 +113,10 @@ namespace QuariDor.Tests
 
             repository.CleanOrphanedColumns(workbook);
 
-            Assert.Equal(new[] { live.NameKey, "Totals", "Sheet1!JBands_JudgementRequest_0123" }.OrderBy(n => n),
+            Assert.Equal(new[] { live.NameKey, "Totals", scopedName }.OrderBy(n => n),
                 Enumerable.Range(1, workbook.Names.Count).Select(i => workbook.Names.Item(i).Name).OrderBy(n => n));
-            Assert.Equal(1, workbook.CustomXMLParts.SelectByNamespace(RulesNamespace).Count);
-            Assert.Equal(live.Guid, Assert.Single(repository.GetAll(workbook)).Guid);
+            Assert.Equal(2, workbook.CustomXMLParts.SelectByNamespace(RulesNamespace).Count);
+            Assert.Equal(new[] { live.Guid, scoped.Guid }, repository.GetAll(workbook).Select(rule => rule.Guid));
         }
 
         [Fact]

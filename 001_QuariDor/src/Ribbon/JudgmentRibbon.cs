@@ -285,9 +285,10 @@ namespace QuariDor.Ribbon
                 if (stream == null)
                     throw new InvalidOperationException("Embedded ribbon image not found: " + resourceName);
 
-                // The image is built while the stream is still open; the stream is disposed once
-                // this returns.
-                return Image.FromStream(stream);
+                // A decoded image may read its stream later, so a copy that holds its own pixels is
+                // returned before the stream is disposed.
+                using (var image = Image.FromStream(stream))
+                    return new Bitmap(image);
             }
         }
 

@@ -65,7 +65,7 @@ namespace QuariDor.Repositories.PeVolitility
                 }
 
                 // Non-success bodies are parsed as an error DTO and also kept as raw text; a
-                // non-JSON body falls to the JsonException branch.
+                // non-JSON body, such as a proxy's page, leaves Error null.
                 return new PeVolitilityResultDto
                 {
                     Success = false,
@@ -75,7 +75,8 @@ namespace QuariDor.Repositories.PeVolitility
                     Error =
                         JsonConvert
                             .DeserializeObject<PeVolitilityErrorDto>(
-                                content),
+                                content,
+                                new JsonSerializerSettings { Error = (sender, args) => args.ErrorContext.Handled = true }),
 
                     ErrorMessage = content
                 };

@@ -83,6 +83,7 @@ namespace QuariDor.Repositories.Persistence
 				Com.FinalRelease(ref xlName);
 				Com.FinalRelease(ref xlNames);
 				Com.FinalRelease(ref anchorCell);
+				Com.FinalRelease(ref worksheet);
 			}
 		}
 
@@ -164,6 +165,7 @@ namespace QuariDor.Repositories.Persistence
 					}
 					finally
 					{
+						Com.FinalRelease(ref worksheet);
 						Com.FinalRelease(ref refersToRange);
 						Com.FinalRelease(ref xlName);
 					}
@@ -275,9 +277,7 @@ namespace QuariDor.Repositories.Persistence
 					}
 					finally
 					{
-						// The worksheet reference is only dropped, not released, unlike the range
-						// and name.
-						refersTo = null;
+						Com.FinalRelease(ref refersTo);
 						Com.FinalRelease(ref refersToRange);
 						Com.FinalRelease(ref xlName);
 					}
@@ -392,7 +392,7 @@ namespace QuariDor.Repositories.Persistence
 					}
 					finally
 					{
-						refersTo = null;
+						Com.FinalRelease(ref refersTo);
 						Com.FinalRelease(ref refersToRange);
 						Com.FinalRelease(ref xlName);
 					}
@@ -632,18 +632,18 @@ namespace QuariDor.Repositories.Persistence
 					{
 						xlName = xlNames.Item(nameIndex);
 
-						string rawName = xlName.Name;
+						string rawName = NormalizeExcelName(xlName.Name);
 
-						// Unlike TryParseStickerName, this check is case-sensitive and ignores
-						// sheet-scoped prefixes, so names that GetAll would accept may be skipped
-						// here and left alone.
-						if (!rawName.StartsWith("JBands_"))
+						// As in TryParseStickerName, the prefix is matched in any case and a
+						// sheet-scoped name is read without its sheet, so every name GetAll
+						// accepts keeps its part.
+						if (!rawName.StartsWith("JBands_", StringComparison.OrdinalIgnoreCase))
 						{
 							continue;
 						}
 
 						string[] parts = rawName
-							.Replace("JBands_", "")
+							.Substring(7)
 							.Split('_');
 
 						string guid =
@@ -767,6 +767,7 @@ namespace QuariDor.Repositories.Persistence
 				{
 					Name xlName = null;
 					Range refersToRange = null;
+					Worksheet refersTo = null;
 
 					try
 					{
@@ -787,8 +788,10 @@ namespace QuariDor.Repositories.Persistence
 							continue;
 						}
 
+						refersTo = refersToRange.Worksheet;
+
 						if (!string.Equals(
-							refersToRange.Worksheet?.Name,
+							refersTo?.Name,
 							worksheetName,
 							StringComparison.OrdinalIgnoreCase))
 						{
@@ -809,6 +812,7 @@ namespace QuariDor.Repositories.Persistence
 					}
 					finally
 					{
+						Com.FinalRelease(ref refersTo);
 						Com.FinalRelease(ref refersToRange);
 						Com.FinalRelease(ref xlName);
 					}
