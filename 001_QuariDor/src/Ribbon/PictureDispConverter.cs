@@ -12,9 +12,13 @@ namespace QuariDor.Ribbon
         {
         }
 
+        /// <summary>
+        /// The picture holds its own copy, so the image is disposed here.
+        /// </summary>
         public static stdole.IPictureDisp ToPictureDisp(Image image)
         {
-            return (stdole.IPictureDisp)GetIPictureDispFromPicture(image);
+            using (image)
+                return (stdole.IPictureDisp)GetIPictureDispFromPicture(image);
         }
     }
 }

@@ -30,7 +30,7 @@ namespace QuariDor.Repositories.Column {
         /// </summary>
         /// <param name="sheet">The worksheet to check.</param>
         /// <param name="columnIndex">1-based column index.</param>
-        /// <returns>The last used row number in the column (1-based). Returns truly last row in sheet if none.</returns>
+        /// <returns>The last used row number in the column (1-based). Returns 0 if none.</returns>
         int GetLastUsedRowInColumn(Worksheet sheet, int columnIndex);
     }
 }

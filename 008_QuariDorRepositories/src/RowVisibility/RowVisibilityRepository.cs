@@ -51,6 +51,7 @@ namespace QuariDor.Repositories.RowVisibility
             }
 
             Microsoft.Office.Interop.Excel.Range ranges = null; 
+            Microsoft.Office.Interop.Excel.Range entireRows = null;
 
 
             try
@@ -59,10 +60,12 @@ namespace QuariDor.Repositories.RowVisibility
                 ranges = worksheet.Rows[$"{startRow}:{endRow}"];
 
                 // Hide the entire rows explicitly
-                ranges.EntireRow.Hidden = true;
+                entireRows = ranges.EntireRow;
+                entireRows.Hidden = true;
             }
             finally
             {
+                Com.FinalRelease(ref entireRows);
                 Com.FinalRelease(ref ranges);
             }
 

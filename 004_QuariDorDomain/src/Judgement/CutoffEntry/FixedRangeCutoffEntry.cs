@@ -37,7 +37,7 @@ namespace QuariDor.Domain.Judgement.CutoffEntry
         }
 
         // Private, but JSON-visible:
-        [JsonProperty("Values")]
+        [JsonProperty("Values", ObjectCreationHandling = ObjectCreationHandling.Replace)]
         private List<string> ValuesForJson
         {
             get => _values;

@@ -40,8 +40,8 @@ namespace QuariDor.Dtos.Mappers.Json
             if (string.IsNullOrWhiteSpace(json))
                 throw new ArgumentException("JSON is null/empty.", nameof(json));
 
-            // Targets an interface, so this only works if the settings resolve a concrete type;
-            // the shared Settings set no type handling.
+            // Targets an interface; the JsonSubtypes converter on IJudgementRequest picks the
+            // concrete type from "requestType", so the shared Settings need no type handling.
             var value = JsonConvert.DeserializeObject<IJudgementRequest>(json, settings ?? Settings);
 
             if (value == null)
