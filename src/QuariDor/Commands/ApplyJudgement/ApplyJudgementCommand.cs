@@ -7,14 +7,6 @@ using QuariDor.Utils.Extensions;
 
 namespace QuariDor.Commands.ApplyJudgement
 {
-    public interface IApplyJudgementCommand
-    {
-        CommandExecutionResult Execute(
-            IWindowContext windowContext,
-            IJudgementRequest judgementRequest
-        );
-    }
-
     /// <summary>
     /// Licence-gated command that applies one judgement request to the window's worksheet.
     /// </summary>

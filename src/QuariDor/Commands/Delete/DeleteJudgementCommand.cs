@@ -8,14 +8,6 @@ using System.Collections.Generic;
 
 namespace QuariDor.Commands.Delete
 {
-    public interface IDeleteJudgementCommand
-    {
-        CommandExecutionResult Execute(
-            IWindowContext windowContext,
-            IReadOnlyList<JBSheetColumnHeader> headersToDeleteJudgementFrom
-        );
-    }
-
     /// <summary>
     /// Licence-gated command that removes judgements from the listed column headers only.
     /// </summary>

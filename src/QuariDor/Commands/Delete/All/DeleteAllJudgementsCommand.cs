@@ -6,11 +6,6 @@ using QuariDor.Utils.Extensions;
 
 namespace QuariDor.Commands.Delete.All
 {
-    public interface IDeleteAllJudgementsCommand
-    {
-        CommandExecutionResult Execute(IWindowContext windowContext);
-    }
-
     /// <summary>
     /// Deletes every judgement on the current worksheet.
     /// </summary>
