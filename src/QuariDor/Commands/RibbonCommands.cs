@@ -22,21 +22,21 @@ namespace QuariDor.Commands
         private readonly TaskPaneService _taskPaneService;
         private readonly IRefreshCommand _refreshCommand;
         private readonly IHideBandsCommand _hideBandsCommand;
-        private readonly IShowAllRowsCommand _showsAllRowsCommand;
+        private readonly IShowAllRowsCommand _showAllRowsCommand;
         private readonly IDeleteAllJudgementsCommand _deleteAllJudgementsCommand;
         public RibbonCommands()
         {
             _taskPaneService = new TaskPaneService();
             _refreshCommand = DIServiceProvider.GetService<IRefreshCommand>();
             _hideBandsCommand = DIServiceProvider.GetService<IHideBandsCommand>();
-            _showsAllRowsCommand = DIServiceProvider.GetService<IShowAllRowsCommand>();
+            _showAllRowsCommand = DIServiceProvider.GetService<IShowAllRowsCommand>();
             _deleteAllJudgementsCommand = DIServiceProvider.GetService<IDeleteAllJudgementsCommand>();
 
             // Each command is checked right after it is resolved, so a missing registration fails
             // here at construction rather than at the first click.
             _refreshCommand.IfNullThrowArgumentNullException();
             _hideBandsCommand.IfNullThrowArgumentNullException();
-            _showsAllRowsCommand.IfNullThrowArgumentNullException();
+            _showAllRowsCommand.IfNullThrowArgumentNullException();
             _deleteAllJudgementsCommand.IfNullThrowArgumentNullException();
         }
 
@@ -66,7 +66,7 @@ namespace QuariDor.Commands
         {
             IWindowContext windowContext = GlobalUtils.GetWindowContextForCurrentAppWindow();
 
-            CommandExecutionResult result = _showsAllRowsCommand.Execute(windowContext);
+            CommandExecutionResult result = _showAllRowsCommand.Execute(windowContext);
             return ShowPaneIfBlockedByLicense(result);
         }
 

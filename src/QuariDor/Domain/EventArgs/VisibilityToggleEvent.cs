@@ -7,11 +7,11 @@ namespace QuariDor.Domain.EventArgs
         /// <summary>
         /// Carries the target visibility state, not a change request.
         /// </summary>
-        public bool IsVisibile { get; }
+        public bool IsVisible { get; }
 
-        public VisibilityToggleEvent(bool isVisibile)
+        public VisibilityToggleEvent(bool isVisible)
         {
-            IsVisibile = isVisibile;
+            IsVisible = isVisible;
         }
     }
 }

@@ -77,15 +77,15 @@ namespace QuariDor.Orchestrators.Delete {
 			IFrozenContext frozenContext = windowContext.CaptureFrozenContext();
 
 			// Fetch all Judgements for this Workbook & Worksheet from the DB.
-			var judgementsForBook = _persistenceService.GetAllJudgementsForCurrentWorkbookAndSheet(frozenContext);
+			var judgementsForSheet = _persistenceService.GetAllJudgementsForCurrentWorkbookAndSheet(frozenContext);
 			// Nothing stored for this sheet means there is nothing to delete, refresh or unhide,
 			// and no message is shown.
-			if (judgementsForBook == null || judgementsForBook.Count == 0) {
+			if (judgementsForSheet == null || judgementsForSheet.Count == 0) {
 				return;
 				}
 			// Deletion, the single refresh and the applied event all happen inside this call
 			// before rows are shown.
-			ExecuteAsPartOfChainRJ(windowContext, frozenContext, judgementsForBook);
+			ExecuteAsPartOfChainRJ(windowContext, frozenContext, judgementsForSheet);
 
 			// Show hidden Rows (in Case some of them are judgement rows!)
 			_showAllOrchestrator.ShowAllRowsAsPartOfChain(frozenContext);
@@ -111,13 +111,13 @@ namespace QuariDor.Orchestrators.Delete {
 		/// Deletes the given retrieved Judgements.
 		/// </summary>
 		/// <param name="windowContext"></param>
-		public void ExecuteAsPartOfChainRJ(IWindowContext windowContext, IFrozenContext frozenContext, IReadOnlyList<RetrievedJudgementAtColumn> headersToDeleteJudgementFrom) {
+		public void ExecuteAsPartOfChainRJ(IWindowContext windowContext, IFrozenContext frozenContext, IReadOnlyList<RetrievedJudgementAtColumn> judgementsToDelete) {
 			// Retrieved judgements name their row RowIndex, so this selector differs from the
 			// header overload.
-			ExecuteCore(windowContext, frozenContext, headersToDeleteJudgementFrom, x => x.ColumnIndex, x => x.RowIndex);
+			ExecuteCore(windowContext, frozenContext, judgementsToDelete, x => x.ColumnIndex, x => x.RowIndex);
 			}
 
-		#region Infraestructure
+		#region Infrastructure
 		/// <summary>
 		/// Shared deletion path for any item shape; selectors supply the column and row indices for
 		/// each item.

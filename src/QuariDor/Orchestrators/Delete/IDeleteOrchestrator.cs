@@ -17,6 +17,6 @@ namespace QuariDor.Orchestrators.Delete {
 		/// Chain variants take an existing frozen context instead of capturing a new one.
 		/// </summary>
 		void ExecuteAsPartOfChainJB(IWindowContext windowContext, IFrozenContext frozenContext, IReadOnlyList<JBSheetColumnHeader> headersToDeleteJudgementFrom);
-		void ExecuteAsPartOfChainRJ(IWindowContext windowContext, IFrozenContext frozenContext, IReadOnlyList<RetrievedJudgementAtColumn> headersToDeleteJudgementFrom);
+		void ExecuteAsPartOfChainRJ(IWindowContext windowContext, IFrozenContext frozenContext, IReadOnlyList<RetrievedJudgementAtColumn> judgementsToDelete);
 		}
 	}

@@ -9,6 +9,6 @@ namespace QuariDor.Orchestrators.HideRows {
 	/// </summary>
 	public interface IHideBandsOrchestrator {
 		void HideBands(IWindowContext windowContext, HashSet<Band> bandsToHide);
-		int HideBandsAsPartOfChain(IFrozenContext windowContext, HashSet<Band> bandsToHide);
+		int HideBandsAsPartOfChain(IFrozenContext frozenContext, HashSet<Band> bandsToHide);
 		}
 	}

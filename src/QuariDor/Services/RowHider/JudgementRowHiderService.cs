@@ -55,10 +55,10 @@ public partial class JudgementRowHiderService : IJudgementRowHiderService
         // earlier call.
         _rowHiderRepository.UnhideAllRows(frozenWindowContext.GetActiveWorksheet());
 
-        IReadOnlyList<RetrievedJudgementAtColumn> column =
+        IReadOnlyList<RetrievedJudgementAtColumn> judgements =
             _persistenceService.GetAllJudgementsForCurrentWorkbookAndSheet(frozenWindowContext);
 
-        if (column == null || column.Count == 0)
+        if (judgements == null || judgements.Count == 0)
         {
             return 0;
         }
@@ -69,7 +69,7 @@ public partial class JudgementRowHiderService : IJudgementRowHiderService
         var worksheet = frozenWindowContext.GetActiveWorksheet();
         var workbook = frozenWindowContext.GetActiveWorkbook();
 
-        foreach (var persistedJudgement in column)
+        foreach (var persistedJudgement in judgements)
         {
             var rowIndex = persistedJudgement.RowIndex;
             var columnIndex = persistedJudgement.ColumnIndex;

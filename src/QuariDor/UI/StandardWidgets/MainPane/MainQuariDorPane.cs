@@ -80,7 +80,7 @@ namespace QuariDor.UI.StandardWidgets.MainPane
             windowContext.JudgementAppliedToColumns += (sender, e) => _status.Text = "Judgements updated.";
             windowContext.VisibilityChanged += (sender, e) =>
             {
-                if (e.IsVisibile)
+                if (e.IsVisible)
                     _trialText.Text = _controller.GetTrialText();
             };
         }
