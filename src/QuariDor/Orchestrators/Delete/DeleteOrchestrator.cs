@@ -90,8 +90,7 @@ namespace QuariDor.Orchestrators.Delete {
 			// Show hidden Rows (in Case some of them are judgement rows!)
 			_showAllOrchestrator.ShowAllRowsAsPartOfChain(frozenContext);
 
-			// Fixed 2000 ms release, matching ShowAllRows rather than the shared default.
-			_notificationService.DisplayNotificationAndReleaseAfter(frozenContext, StatusBarMessages.FinishedRemovingAllQuariDorFromCurrentWorksheet, 2000);
+			_notificationService.DisplayNotificationAndReleaseAfter(frozenContext, StatusBarMessages.FinishedRemovingAllQuariDorFromCurrentWorksheet, StatusBarMessages.DEFAULT_RELEASE_MSG_AFTER_MS);
 			}
 
 		/// <summary>

@@ -40,9 +40,7 @@ namespace QuariDor.Orchestrators.ShowAllRows {
 			// notification afterwards.
 			ShowAllRowsAsPartOfChain(frozenContext);
 
-			// The message is released after 2000 ms, a fixed value here rather than the shared
-			// default used elsewhere.
-			_notificationService.DisplayNotificationAndReleaseAfter(frozenContext, StatusBarMessages.FinishedShowingAllRows, 2000);
+			_notificationService.DisplayNotificationAndReleaseAfter(frozenContext, StatusBarMessages.FinishedShowingAllRows, StatusBarMessages.DEFAULT_RELEASE_MSG_AFTER_MS);
 			}
 
 		/// <summary>
