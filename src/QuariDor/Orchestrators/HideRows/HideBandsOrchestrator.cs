@@ -23,7 +23,7 @@ namespace QuariDor.Orchestrators.HideRows {
 			IJudgementRowHiderService rowHiderService,
 			ExcelSpeedModeService speedService,
 			IStatusBarNotificationService notificationService
-			) : base() {
+			) {
 			_ = rowHiderService.IfNullThrowArgumentNullException();
 			_ = speedService.IfNullThrowArgumentNullException();
 			_ = notificationService.IfNullThrowArgumentNullException();

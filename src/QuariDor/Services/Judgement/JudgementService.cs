@@ -48,7 +48,6 @@ namespace QuariDor.Services.Judgement
             request.IfNullThrowArgumentNullException();
 
             var activeWorksheet = frozenContext.GetActiveWorksheet();
-            var activeWorkbook = frozenContext.GetActiveWorkbook();
 
             foreach (var colIndex in selectedColumnIndexes)
             {
@@ -77,7 +76,6 @@ namespace QuariDor.Services.Judgement
             frozenContext.IfNullThrowArgumentNullException();
 
             var activeWorksheet = frozenContext.GetActiveWorksheet();
-            var activeWorkbook = frozenContext.GetActiveWorkbook();
 
             var lastUsedRow = _columnRepository.GetLastUsedRowInColumn(activeWorksheet, columnIndex);
             // Fill is cleared only when the column has rows at or below firstRow, but the stored

@@ -19,14 +19,13 @@ namespace QuariDor.Dtos.Mappers.Excel
             // "N" format is 32 hex digits with no hyphens, which keeps the NameKey free of
             // separators.
             var id = Guid.NewGuid().ToString("N");
-            var typeName = "JudgementRequest";
 
             // Throws ArgumentNullException when req is null.
             var json = JudgementRequestJsonMapper.SerializeJudgementRequest(req);
 
             return new JudgementRequestExcelDto(
                 guid: id,
-                ruleName: typeName,
+                ruleName: "JudgementRequest",
                 judgementRequestJson: json,
                 worksheetName: worksheetName,
                 columnIndex: columnIndex,
